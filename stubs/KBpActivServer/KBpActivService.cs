@@ -87,6 +87,16 @@ namespace KBpActivServer
             return "\"" + provider.Replace("\"", "\"\"") + "\"";
         }
 
+        /// <summary>
+        /// The provider's column names; an unknown table fails with SQLite's message.
+        /// </summary>
+        private static List<object> Columns(string provider)
+        {
+            var names = new List<object>();
+            Query("SELECT * FROM " + Table(provider), null, 0, names);
+            return names;
+        }
+
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             Console.WriteLine("ProgramLogin " + pDataIN[0]);
@@ -162,17 +172,13 @@ namespace KBpActivServer
         public object AS_GetParams(string ProviderName, ref object OwnerData)
         {
             Received("AS_GetParams", ProviderName);
-            var names = new List<object>();
-            Query("SELECT * FROM " + Table(ProviderName), null, 0, names);
-            return names.ToArray();
+            return Columns(ProviderName).ToArray();
         }
 
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
         {
             Received("AS_RowRequest", ProviderName);
-            var names = new List<object>();
-            Query("SELECT * FROM " + Table(ProviderName), null, 0, names);
-            return Query("SELECT * FROM " + Table(ProviderName) + " WHERE " + Table((string)names[0]) + " = ?", new[] { Row });
+            return Query("SELECT * FROM " + Table(ProviderName) + " WHERE " + Table((string)Columns(ProviderName)[0]) + " = ?", new[] { Row });
         }
 
         public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
