@@ -30,8 +30,7 @@ namespace KBpActivBD.Tests
         public void ProgramLogin_AcceptsTheRightPasswordOnly()
         {
             using var server = new StandInServer();
-            var app = new KBpActiv();
-            app.Set_Appserver("localhost:" + server.Port, "KBpActivWCF");
+            var app = server.Connected();
 
             Assert.NotEqual(0, app.ProgramLogin(new object[] { "ana", "otra" }, out _, out string error));
             Assert.Equal("Usuario o clave no válidos", error);
@@ -151,8 +150,7 @@ namespace KBpActivBD.Tests
         public void Errors_BecomeCOMException()
         {
             using var server = new StandInServer();
-            var app = new KBpActiv();
-            app.Set_Appserver("localhost:" + server.Port, "KBpActivWCF");
+            var app = server.Connected();
             var nowhere = new KBpActiv();
             nowhere.Set_Appserver("localhost:" + StandInServer.FreePort(), "KBpActivWCF");
 

@@ -42,7 +42,7 @@ namespace KBpActivBD.Tests
         {
             // The server's output folder mirrors this project's, under the same configuration.
             string exe = Path.Combine(AppContext.BaseDirectory.Replace(Path.Combine("tests", "KBpActivBD.Tests"), Path.Combine("stubs", "KBpActivServer")).Replace("net10.0", "net48"), "KBpActivServer.exe");
-            var start = new ProcessStartInfo("mono") { RedirectStandardOutput = true, RedirectStandardInput = true };
+            var start = new ProcessStartInfo("mono") { RedirectStandardOutput = true };
             start.ArgumentList.Add(exe);
             start.ArgumentList.Add(Port.ToString());
             start.ArgumentList.Add(Password);
@@ -81,12 +81,21 @@ namespace KBpActivBD.Tests
         }
 
         /// <summary>
+        /// A KBpActiv pointed at this server, not logged in.
+        /// </summary>
+        public KBpActiv Connected()
+        {
+            var app = new KBpActiv();
+            app.Set_Appserver("localhost:" + Port, "KBpActivWCF");
+            return app;
+        }
+
+        /// <summary>
         /// A KBpActiv pointed at this server, logged in as user.
         /// </summary>
         public KBpActiv LoggedIn(string user = "ana")
         {
-            var app = new KBpActiv();
-            app.Set_Appserver("localhost:" + Port, "KBpActivWCF");
+            var app = Connected();
             Assert.Equal(0, app.ProgramLogin(new object[] { user, Password }, out _, out _));
             return app;
         }
