@@ -260,7 +260,7 @@ namespace KBpActivBD
 
         #region interfaz IKBpActiv
         /// <summary>
-        /// Sends the login and also stores its input, so later reconnects can log in again. This
+        /// Sends the login and, when it is accepted, stores its input for later re-logins. This
         /// method does not reconnect and does not retry. Every failure becomes a COMException that
         /// carries only the message.
         /// </summary>
@@ -268,13 +268,12 @@ namespace KBpActivBD
         {
             try
             {
-                // Stored before the cast, so even input that fails to cast replaces the data used
-                // by later re-logins.
-                g_data_in = p_data_in;
                 object[] p_datain = (object[])p_data_in;
                 object[] p_dataout;
                 int Retorno;
                 Retorno = (int)com.ProgramLogin(p_datain, out p_dataout, out p_txtError);
+                // Only an accepted login replaces the data used by later re-logins.
+                if (Retorno == 0) g_data_in = p_data_in;
                 p_data_out = p_dataout;
                 return (Retorno);
             }
@@ -534,12 +533,13 @@ namespace KBpActivBD
 
         /// <summary>
         /// Stores the arguments for later reconnects and opens a new channel. The old channel is
-        /// replaced without being closed.
+        /// aborted first, which releases it at once even when its connection has dropped.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null) ((System.ServiceModel.IClientChannel)com).Abort();
 
 
             var sw = new KactusDiscovery.ServiceWrapper<ServiceReference.IKBpActivWCF>(valueA, valueB);
