@@ -48,7 +48,7 @@ namespace KBpActivBD
 
             try
             {
-                d_data_out = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData); esNull = (d_data_out == null);
+                d_data_out = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData); esNull = (d_data_out == null);
                 // A null result goes back to COM as DBNull.Value, so the caller gets an empty
                 // variant and not a null reference.
                 if (esNull) return DBNull.Value;
@@ -62,7 +62,7 @@ namespace KBpActivBD
             catch (System.ServiceModel.CommunicationException ex)
             {
                 InicializaServer();
-                d_data_out = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData); esNull = (d_data_out == null);
+                d_data_out = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData); esNull = (d_data_out == null);
                 if (esNull) return DBNull.Value;
                 return d_data_out;
             }
@@ -93,7 +93,7 @@ namespace KBpActivBD
 
             try
             {
-                d_recibido = (object)com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref p_Parms, ref OwnerData);
+                d_recibido = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref p_Parms, ref OwnerData);
                 // Params is reset to an empty string after the call. The p_Parms the service sent
                 // back through ref is not copied into it.
                 Params = "";
@@ -106,7 +106,7 @@ namespace KBpActivBD
             catch (System.ServiceModel.CommunicationException ex)
             {
                 InicializaServer();
-                d_recibido = (object)com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref p_Parms, ref OwnerData);
+                d_recibido = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref p_Parms, ref OwnerData);
                 Params = "";
                 return d_recibido;
             }
@@ -271,7 +271,7 @@ namespace KBpActivBD
                 object[] p_datain = (object[])p_data_in;
                 object[] p_dataout;
                 int Retorno;
-                Retorno = (int)com.ProgramLogin(p_datain, out p_dataout, out p_txtError);
+                Retorno = com.ProgramLogin(p_datain, out p_dataout, out p_txtError);
                 // Only an accepted login replaces the data used by later re-logins.
                 if (Retorno == 0) g_data_in = p_data_in;
                 p_data_out = p_dataout;
@@ -311,7 +311,7 @@ namespace KBpActivBD
             else { p_datain = (object[])pDataIN; }
             try
             {
-                Retorno = (int)com.Generic(p_datain, out p_dataout);
+                Retorno = com.Generic(p_datain, out p_dataout);
                 pDataOUT = p_dataout;
                 return (Retorno);
             }
@@ -323,7 +323,7 @@ namespace KBpActivBD
             catch (System.ServiceModel.CommunicationException ex)
             {
                 InicializaServer();
-                Retorno = (int)com.Generic(p_datain, out p_dataout);
+                Retorno = com.Generic(p_datain, out p_dataout);
                 pDataOUT = p_dataout;
                 return (Retorno);
             }
@@ -431,7 +431,7 @@ namespace KBpActivBD
             try
             {
                 p_datain = (object[])pDataIN;
-                Retorno = (int)com.GenerarRMT(p_datain);
+                Retorno = com.GenerarRMT(p_datain);
 
                 return (Retorno);
             }
@@ -442,7 +442,7 @@ namespace KBpActivBD
             catch (System.ServiceModel.CommunicationException ex)
             {
                 InicializaServer();
-                p_datain = (object[])pDataIN; Retorno = (int)com.GenerarRMT(p_datain);
+                p_datain = (object[])pDataIN; Retorno = com.GenerarRMT(p_datain);
                 return (Retorno);
             }
             catch (System.TimeoutException e)
@@ -490,7 +490,7 @@ namespace KBpActivBD
             try
             {
                 p_datain = (object[])pDataIN;
-                Retorno = (int)com.EjecutarSQL(p_datain, out p_dataout, out pStError);
+                Retorno = com.EjecutarSQL(p_datain, out p_dataout, out pStError);
                 pDataOUT = p_dataout;
                 return (Retorno);
             }
@@ -501,7 +501,7 @@ namespace KBpActivBD
             catch (System.ServiceModel.CommunicationException ex)
             {
                 InicializaServer();
-                p_datain = (object[])pDataIN; Retorno = (int)com.EjecutarSQL(p_datain, out p_dataout, out pStError); pDataOUT = p_dataout;
+                p_datain = (object[])pDataIN; Retorno = com.EjecutarSQL(p_datain, out p_dataout, out pStError); pDataOUT = p_dataout;
                 return (Retorno);
             }
             catch (System.TimeoutException e)
