@@ -44,14 +44,13 @@ namespace KBpActivBD
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
             object d_data_out;
-            bool esNull;
 
             try
             {
-                d_data_out = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData); esNull = (d_data_out == null);
+                d_data_out = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result goes back to COM as DBNull.Value, so the caller gets an empty
                 // variant and not a null reference.
-                if (esNull) return DBNull.Value;
+                if (d_data_out == null) return DBNull.Value;
                 return d_data_out;
 
             }
@@ -62,8 +61,8 @@ namespace KBpActivBD
             catch (System.ServiceModel.CommunicationException ex)
             {
                 InicializaServer();
-                d_data_out = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData); esNull = (d_data_out == null);
-                if (esNull) return DBNull.Value;
+                d_data_out = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (d_data_out == null) return DBNull.Value;
                 return d_data_out;
             }
             catch (System.TimeoutException e)
@@ -427,13 +426,10 @@ namespace KBpActivBD
         public int GenerarRMT(object pDataIN)
         {
             object[] p_datain;
-            int Retorno;
             try
             {
                 p_datain = (object[])pDataIN;
-                Retorno = com.GenerarRMT(p_datain);
-
-                return (Retorno);
+                return com.GenerarRMT(p_datain);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -442,8 +438,8 @@ namespace KBpActivBD
             catch (System.ServiceModel.CommunicationException ex)
             {
                 InicializaServer();
-                p_datain = (object[])pDataIN; Retorno = com.GenerarRMT(p_datain);
-                return (Retorno);
+                p_datain = (object[])pDataIN;
+                return com.GenerarRMT(p_datain);
             }
             catch (System.TimeoutException e)
             {
@@ -542,8 +538,7 @@ namespace KBpActivBD
             if (com != null) ((System.ServiceModel.IClientChannel)com).Abort();
 
 
-            var sw = new KactusDiscovery.ServiceWrapper<ServiceReference.IKBpActivWCF>(valueA, valueB);
-            com = sw.Channel;
+            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKBpActivWCF>(valueA, valueB).Channel;
 
 
         }
